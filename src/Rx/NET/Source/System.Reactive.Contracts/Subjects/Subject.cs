@@ -1,0 +1,6 @@
+namespace System.Reactive.Subjects
+{
+    public sealed class Subject<T>
+    {
+    }
+}
