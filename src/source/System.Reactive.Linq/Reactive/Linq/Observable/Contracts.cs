@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
+using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
 using System.Threading;
@@ -66,7 +67,7 @@ namespace System.Reactive.Linq
             Contract.Requires(observer != null);
             Contract.Ensures(Contract.Result<IDisposable>() != null);
 
-            return default(IDisposable);
+            return source.Subscribe(observer, Scheduler.Immediate);
         }
 
         public static IDisposable Subscribe<TSource>(
@@ -79,7 +80,37 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IDisposable>() != null);
 
-            return default(IDisposable);
+            var cancel = new Disposable(null);
+            var run = scheduler.Schedule(() =>
+            {
+                using (var items = source.GetEnumerator())
+                {
+                    while (!cancel.IsDisposed)
+                    {
+                        bool next;
+                        try
+                        {
+                            next = items.MoveNext();
+                        }
+                        catch (Exception error)
+                        {
+                            observer.OnError(error);
+                            return;
+                        }
+                        if (!next)
+                        {
+                            observer.OnCompleted();
+                            return;
+                        }
+                        observer.OnNext(items.Current);
+                    }
+                }
+            });
+            return new Disposable(() =>
+            {
+                cancel.Dispose();
+                run.Dispose();
+            });
         }
 
         public static IObservable<TSource> SubscribeOn<TSource>(
@@ -358,7 +389,7 @@ namespace System.Reactive.Linq
             Contract.Requires(count >= 0);
             Contract.Ensures(Contract.Result<IObservable<Int32>>() != null);
 
-            return default(IObservable<Int32>);
+            return Range(start, count, Scheduler.Immediate);
         }
 
         public static IObservable<Int32> Range(
@@ -371,7 +402,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<Int32>>() != null);
 
-            return default(IObservable<Int32>);
+            return ToObservable(Enumerable.Range(start, count), scheduler);
         }
 
         public static IObservable<TSource> RefCount<TSource>(
@@ -406,7 +437,7 @@ namespace System.Reactive.Linq
         {
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Repeat(value, Scheduler.ThreadPool);
         }
         public static IObservable<TSource> Repeat<TSource>(
             this IObservable<TSource> source,
@@ -426,7 +457,7 @@ namespace System.Reactive.Linq
             Contract.Requires(repeatCount >= 0);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Repeat(value, repeatCount, Scheduler.Immediate);
         }
 
         public static IObservable<TResult> Repeat<TResult>(
@@ -436,7 +467,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return ToObservable(Forever(value), scheduler);
         }
 
         public static IObservable<TResult> Repeat<TResult>(
@@ -448,7 +479,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return ToObservable(Enumerable.Repeat(value, repeatCount), scheduler);
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(

@@ -1,0 +1,7 @@
+namespace System.Reactive.Subjects
+{
+    public interface IConnectableObservable<T> : IObservable<T>
+    {
+        IDisposable Connect();
+    }
+}

@@ -1,0 +1,6 @@
+namespace System.Reactive
+{
+    public struct Unit
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using System.Threading;
+
+namespace System.Reactive
+{
+    /// <summary>
+    /// Runs its action on the first Dispose only; without an action it is a flag to poll.
+    /// </summary>
+    internal sealed class Disposable : IDisposable
+    {
+        public static readonly IDisposable Empty = new Disposable(null);
+
+        private readonly Action dispose;
+        private int disposed;
+
+        public Disposable(Action dispose)
+        {
+            this.dispose = dispose;
+        }
+
+        public bool IsDisposed
+        {
+            get { return Volatile.Read(ref disposed) != 0; }
+        }
+
+        public void Dispose()
+        {
+            if (Interlocked.Exchange(ref disposed, 1) == 0 && dispose != null)
+            {
+                dispose();
+            }
+        }
+    }
+}
