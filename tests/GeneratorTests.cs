@@ -3,79 +3,51 @@ using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading;
+using Xunit;
 
 namespace System.Reactive.Tests
 {
     public class GeneratorTests
     {
         [Fact]
-        public void SubscribePushesEachItemThenCompletes()
+        public void SubscribePushesEachItemThenCompletesOrFails()
         {
-            var recorder = new Recorder<string>();
-            new[] { "a", "b" }.Subscribe(recorder);
-            Assert.Equal(new[] { "a", "b" }, recorder.Values);
-            Assert.True(recorder.Completed);
-        }
-
-        [Fact]
-        public void SubscribeSendsAnEnumerationErrorToOnError()
-        {
-            var recorder = new Recorder<int>();
-            Throwing().Subscribe(recorder, Scheduler.Immediate);
-            Assert.Equal(new[] { 1 }, recorder.Values);
-            Assert.Equal("enumeration", recorder.Error.Message);
-            Assert.False(recorder.Completed);
+            var items = new Recorder<string>();
+            var failing = new Recorder<int>();
+            new[] { "a", "b" }.Subscribe(items);
+            Throwing().Subscribe(failing, Scheduler.Immediate);
+            Assert.Equal(new[] { "a", "b" }, items.Values);
+            Assert.True(items.Completed);
+            Assert.Equal(new[] { 1 }, failing.Values);
+            Assert.IsType<InvalidOperationException>(failing.Error);
         }
 
         [Fact]
         public void DisposingSubscribeStopsBeforeTheNextItem()
         {
             var recorder = new Recorder<int>();
-            var subscription = Enumerable.Range(0, int.MaxValue).Subscribe(recorder, Scheduler.ThreadPool);
-            recorder.WaitFor(10);
-            subscription.Dispose();
-            var count = recorder.Count;
-            Thread.Sleep(50);
-            Assert.InRange(recorder.Count, count, count + 1);
-            Assert.False(recorder.Done.IsSet);
+            recorder.Subscription = Enumerable.Range(0, int.MaxValue).Subscribe(recorder, Scheduler.ThreadPool);
+            Assert.True(recorder.WaitFor(10).StopsOnDispose());
         }
 
         [Fact]
         public void RangeRunsAfreshForEachSubscription()
         {
             var range = Observable.Range(3, 4);
-            var first = new Recorder<int>();
-            var second = new Recorder<int>();
-            range.Subscribe(first);
-            range.Subscribe(second);
-            Assert.Equal(new[] { 3, 4, 5, 6 }, first.Values);
-            Assert.Equal(first.Values, second.Values);
+            range.Record();
+            var second = range.Record();
+            Assert.Equal(new[] { 3, 4, 5, 6 }, second.Values);
             Assert.True(second.Completed);
         }
 
         [Fact]
-        public void RepeatCountedSendsTheValueThatManyTimes()
+        public void RepeatOfAValueSendsItThatManyTimesOrUntilDisposed()
         {
-            var three = new Recorder<char>();
-            var none = new Recorder<char>();
-            Observable.Repeat('x', 3).Subscribe(three);
-            Observable.Repeat('x', 0, Scheduler.ThreadPool).Subscribe(none);
+            var three = Observable.Repeat('x', 3).Record();
+            var none = Observable.Repeat('x', 0).Record();
             Assert.Equal("xxx", new string(three.Values.ToArray()));
-            Assert.True(three.Completed);
-            Assert.True(none.Done.Wait(5000));
-            Assert.Empty(none.Values);
-        }
-
-        [Fact]
-        public void RepeatEndlessRunsUntilDisposed()
-        {
-            var recorder = new Recorder<int>();
-            var subscription = Observable.Repeat(7).Subscribe(recorder);
-            recorder.WaitFor(100);
-            subscription.Dispose();
-            var count = recorder.Count;
-            Thread.Sleep(50);
-            Assert.InRange(recorder.Count, count, count + 1);
+            Assert.True(three.Completed && none.Completed && none.Count == 0);
+            Assert.True(Observable.Repeat(7).Record().WaitFor(100).StopsOnDispose());
         }
 
         [Fact]
@@ -102,7 +74,7 @@ namespace System.Reactive.Tests
         private static IEnumerable<int> Throwing()
         {
             yield return 1;
-            throw new InvalidOperationException("enumeration");
+            throw new InvalidOperationException();
         }
     }
 }

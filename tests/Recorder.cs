@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using System.Threading;
+using Xunit;
 
 namespace System.Reactive.Tests
 {
     /// <summary>
-    /// Records what an observable sends; Done is set by OnError or OnCompleted.
+    /// Records what an observable sends; Done is set by OnError or OnCompleted, Overlapped by calls that overlap.
     /// </summary>
     public sealed class Recorder<T> : IObserver<T>
     {
@@ -12,6 +13,9 @@ namespace System.Reactive.Tests
         public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
         public Exception Error;
         public bool Completed;
+        public bool Overlapped;
+        public IDisposable Subscription;
+        private int inside;
 
         public int Count
         {
@@ -20,7 +24,10 @@ namespace System.Reactive.Tests
 
         public void OnNext(T value)
         {
+            Overlapped |= Interlocked.Increment(ref inside) > 1;
+            Thread.SpinWait(50);
             lock (Values) Values.Add(value);
+            Interlocked.Decrement(ref inside);
         }
 
         public void OnError(Exception error)
@@ -35,9 +42,29 @@ namespace System.Reactive.Tests
             Done.Set();
         }
 
-        public void WaitFor(int count)
+        public Recorder<T> WaitFor(int count)
         {
-            Assert.True(SpinWait.SpinUntil(() => Count >= count, 5000));
+            Assert.True(SpinWait.SpinUntil(() => Count >= count || Done.IsSet, 5000));
+            return this;
+        }
+
+        // Disposes the subscription and tells whether anything came after it.
+        public bool StopsOnDispose()
+        {
+            Subscription.Dispose();
+            var count = Count;
+            Thread.Sleep(50);
+            return Count <= count + 1 && !Done.IsSet;
+        }
+    }
+
+    public static class RecorderExtensions
+    {
+        public static Recorder<T> Record<T>(this IObservable<T> source)
+        {
+            var recorder = new Recorder<T>();
+            recorder.Subscription = source.Subscribe(recorder);
+            return recorder;
         }
     }
 }

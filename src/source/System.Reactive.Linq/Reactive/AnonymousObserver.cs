@@ -1,31 +1,61 @@
 namespace System.Reactive
 {
-    internal sealed class AnonymousObserver<T> : IObserver<T>
+    /// <summary>
+    /// An observer made from delegates. Its calls hold the gate (its own when none is given), so they
+    /// never overlap; after OnError, OnCompleted or Dispose it ignores every call.
+    /// </summary>
+    internal sealed class AnonymousObserver<T> : IObserver<T>, IDisposable
     {
         private readonly Action<T> onNext;
         private readonly Action<Exception> onError;
         private readonly Action onCompleted;
+        private readonly object gate;
+        private bool stopped;
 
-        public AnonymousObserver(Action<T> onNext, Action<Exception> onError, Action onCompleted)
+        public AnonymousObserver(Action<T> onNext, Action<Exception> onError, Action onCompleted, object gate = null)
         {
             this.onNext = onNext;
             this.onError = onError;
             this.onCompleted = onCompleted;
+            this.gate = gate ?? this;
         }
 
         public void OnNext(T value)
         {
-            onNext(value);
+            lock (gate)
+            {
+                if (!stopped)
+                {
+                    onNext(value);
+                }
+            }
         }
 
         public void OnError(Exception error)
         {
-            onError(error);
+            Stop(() => onError(error));
         }
 
         public void OnCompleted()
         {
-            onCompleted();
+            Stop(onCompleted);
+        }
+
+        public void Dispose()
+        {
+            Stop(() => { });
+        }
+
+        private void Stop(Action last)
+        {
+            lock (gate)
+            {
+                if (!stopped)
+                {
+                    stopped = true;
+                    last();
+                }
+            }
         }
     }
 }

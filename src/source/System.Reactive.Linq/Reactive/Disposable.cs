@@ -17,6 +17,17 @@ namespace System.Reactive
             this.dispose = dispose;
         }
 
+        public static IDisposable Combine(params IDisposable[] disposables)
+        {
+            return new Disposable(() =>
+            {
+                foreach (var disposable in disposables)
+                {
+                    disposable.Dispose();
+                }
+            });
+        }
+
         public bool IsDisposed
         {
             get { return Volatile.Read(ref disposed) != 0; }

@@ -21,7 +21,11 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<Unit>>() != null);
 
-            return default(IObservable<Unit>);
+            return Start(() =>
+            {
+                action();
+                return new Unit();
+            }, scheduler);
         }
 
         public static IObservable<TSource> Start<TSource>(
@@ -32,7 +36,23 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            var subject = new ReplaySubject<TSource>(Scheduler.Immediate);
+            scheduler.Schedule(() =>
+            {
+                TSource result;
+                try
+                {
+                    result = function();
+                }
+                catch (Exception error)
+                {
+                    subject.OnError(error);
+                    return;
+                }
+                subject.OnNext(result);
+                subject.OnCompleted();
+            });
+            return new AnonymousObservable<TSource>(subject.Subscribe);
         }
 
         public static IObservable<TSource> StartWith<TSource>(
@@ -43,7 +63,7 @@ namespace System.Reactive.Linq
             Contract.Requires(values != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return StartWith(source, Scheduler.Immediate, values);
         }
 
         public static IObservable<TSource> StartWith<TSource>(
@@ -56,7 +76,7 @@ namespace System.Reactive.Linq
             Contract.Requires(values != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return Concat(new[] { ToObservable(values, scheduler), source });
         }
 
         public static IDisposable Subscribe<TSource>(
@@ -106,11 +126,7 @@ namespace System.Reactive.Linq
                     }
                 }
             });
-            return new Disposable(() =>
-            {
-                cancel.Dispose();
-                run.Dispose();
-            });
+            return Disposable.Combine(cancel, run);
         }
 
         public static IObservable<TSource> SubscribeOn<TSource>(
@@ -121,7 +137,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return SubscribeOn(source, scheduler.Schedule);
         }
 
         public static IObservable<TSource> SubscribeOn<TSource>(
@@ -132,7 +148,11 @@ namespace System.Reactive.Linq
             Contract.Requires(context != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return SubscribeOn(source, action =>
+            {
+                context.Post(state => action(), null);
+                return Disposable.Empty;
+            });
         }
 
         public static IObservable<Decimal?> Sum(
@@ -231,7 +251,39 @@ namespace System.Reactive.Linq
             Contract.Requires(sources != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return new AnonymousObservable<TSource>(observer =>
+            {
+                var gate = new object();
+                var result = new AnonymousObserver<TSource>(observer.OnNext, observer.OnError, observer.OnCompleted, gate);
+                var inner = new SerialDisposable();
+                AnonymousObserver<TSource> current = null;
+                var outerCompleted = false;
+                var outer = sources.Subscribe(new AnonymousObserver<IObservable<TSource>>(
+                    latest =>
+                    {
+                        var next = new AnonymousObserver<TSource>(result.OnNext, result.OnError, () =>
+                        {
+                            current = null;
+                            if (outerCompleted)
+                            {
+                                result.OnCompleted();
+                            }
+                        }, gate);
+                        current = next;
+                        inner.Set(Disposable.Combine(next, latest.Subscribe(next)));
+                    },
+                    result.OnError,
+                    () =>
+                    {
+                        outerCompleted = true;
+                        if (current == null)
+                        {
+                            result.OnCompleted();
+                        }
+                    },
+                    gate));
+                return Disposable.Combine(outer, inner);
+            });
         }
 
         public static IObservable<TSource> Synchronize<TSource>(
@@ -240,7 +292,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return Synchronize(source, new object());
         }
 
         public static IObservable<TSource> Synchronize<TSource>(
@@ -251,7 +303,8 @@ namespace System.Reactive.Linq
             Contract.Requires(gate != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return new AnonymousObservable<TSource>(observer =>
+                source.Subscribe(new AnonymousObserver<TSource>(observer.OnNext, observer.OnError, observer.OnCompleted, gate)));
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource, TBufferClosing>(
@@ -411,7 +464,31 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            var gate = new object();
+            var count = 0;
+            IDisposable connection = null;
+            return new AnonymousObservable<TSource>(observer =>
+            {
+                var subscription = source.Subscribe(observer);
+                lock (gate)
+                {
+                    if (++count == 1)
+                    {
+                        connection = source.Connect();
+                    }
+                }
+                return new Disposable(() =>
+                {
+                    subscription.Dispose();
+                    lock (gate)
+                    {
+                        if (--count == 0)
+                        {
+                            connection.Dispose();
+                        }
+                    }
+                });
+            });
         }
 
         public static IObservable<TSource> Remotable<TSource>(
@@ -420,7 +497,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return new RemotableObservable<TSource>(source);
         }
 
         public static IObservable<TSource> Repeat<TSource>(
@@ -429,7 +506,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return Concat(Forever(source));
         }
 
         public static IObservable<TResult> Repeat<TResult>(
@@ -447,7 +524,7 @@ namespace System.Reactive.Linq
             Contract.Requires(repeatCount >= 0);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return default(IObservable<TSource>);
+            return Concat(Enumerable.Repeat(source, repeatCount));
         }
 
         public static IObservable<TResult> Repeat<TResult>(
@@ -488,7 +565,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return Replay(source, Scheduler.Immediate);
         }
 
         public static IObservable<TResult> Replay<TSource, TResult>(
@@ -499,7 +576,7 @@ namespace System.Reactive.Linq
             Contract.Requires(selector != null);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Replay(source, selector, Scheduler.Immediate);
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(
@@ -510,7 +587,7 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferSize >= 0);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return Replay(source, bufferSize, Scheduler.Immediate);
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(
@@ -521,7 +598,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return new ConnectableObservable<TSource>(source, new ReplaySubject<TSource>(scheduler));
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(
@@ -532,7 +609,7 @@ namespace System.Reactive.Linq
             Contract.Requires(window >= TimeSpan.Zero);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return new ConnectableObservable<TSource>(source, new ReplaySubject<TSource>(window));
         }
 
         public static IObservable<TResult> Replay<TSource, TResult>(
@@ -545,7 +622,7 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferSize >= 0);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Multicast(source, selector, () => new ReplaySubject<TSource>(bufferSize));
         }
 
         public static IObservable<TResult> Replay<TSource, TResult>(
@@ -558,7 +635,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Multicast(source, selector, () => new ReplaySubject<TSource>(scheduler));
         }
 
         public static IObservable<TResult> Replay<TSource, TResult>(
@@ -571,7 +648,7 @@ namespace System.Reactive.Linq
             Contract.Requires(window >= TimeSpan.Zero);
             Contract.Ensures(Contract.Result<IObservable<TResult>>() != null);
 
-            return default(IObservable<TResult>);
+            return Multicast(source, selector, () => new ReplaySubject<TSource>(window));
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(
@@ -584,7 +661,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return new ConnectableObservable<TSource>(source, new ReplaySubject<TSource>(bufferSize, scheduler));
         }
 
         public static IConnectableObservable<TSource> Replay<TSource>(
@@ -597,7 +674,7 @@ namespace System.Reactive.Linq
             Contract.Requires(window >= TimeSpan.Zero);
             Contract.Ensures(Contract.Result<IConnectableObservable<TSource>>() != null);
 
-            return default(IConnectableObservable<TSource>);
+            return new ConnectableObservable<TSource>(source, new ReplaySubject<TSource>(bufferSize, window));
         }
     }
 }
