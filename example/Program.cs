@@ -6,33 +6,26 @@ internal static class Program
 {
     private static void Main()
     {
-        Observable.Range(1, 5).Subscribe(new PrintObserver<int>("Range(1, 5)"));
-        Observable.Repeat("echo", 3).Subscribe(new PrintObserver<string>("Repeat(\"echo\", 3)"));
-        new[] { 2.5, 4.0 }.Subscribe(new PrintObserver<double>("array"));
+        Observable.Range(1, 5).Subscribe(new PrintObserver<int>());
+        Observable.Repeat("echo", 3).Subscribe(new PrintObserver<string>());
+        new[] { 2.5, 4.0 }.Subscribe(new PrintObserver<double>());
     }
 
     private sealed class PrintObserver<T> : IObserver<T>
     {
-        private readonly string name;
-
-        public PrintObserver(string name)
-        {
-            this.name = name;
-        }
-
         public void OnNext(T value)
         {
-            Console.WriteLine(name + ": " + value);
+            Console.WriteLine(value);
         }
 
         public void OnError(Exception error)
         {
-            Console.WriteLine(name + " failed: " + error.Message);
+            Console.WriteLine(error.Message);
         }
 
         public void OnCompleted()
         {
-            Console.WriteLine(name + " completed");
+            Console.WriteLine("completed");
         }
     }
 }

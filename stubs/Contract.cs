@@ -1,6 +1,5 @@
-// Stand-in for the Code Contracts rewriter's run-time checking, which this build does not have:
-// without it every Contract.Requires would be compiled away. Compiled into the library (internal),
-// it makes a broken argument rule throw at the call; Ensures and Result check nothing.
+// Stand-in for the Code Contracts rewriter's run-time checking, which this build lacks:
+// a broken Contract.Requires throws at the call. Ensures and Result check nothing.
 namespace System.Diagnostics.Contracts
 {
     internal static class Contract

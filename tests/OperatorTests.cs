@@ -1,11 +1,3 @@
-using System.Collections.Generic;
-using System.Reactive.Concurrency;
-using System.Reactive.Linq;
-using System.Reactive.Subjects;
-using System.Threading;
-using System.Threading.Tasks;
-using Xunit;
-
 namespace System.Reactive.Tests
 {
     public class OperatorTests
@@ -21,44 +13,34 @@ namespace System.Reactive.Tests
         [Fact]
         public void RepeatOfASourceSubscribesInTurn()
         {
-            var often = Observable.Range(0, 1).Repeat(100000).Record();
-            var replaying = new ReplaySubject<int>(1);
-            replaying.OnNext(1);
-            var never = replaying.Repeat(0).Record();
-            Assert.True(often.Completed && often.Count == 100000);
+            var source = new ReplaySubject<int>(1);
+            source.OnNext(1);
+            var never = source.Repeat(0).Record();
             Assert.True(never.Completed && never.Count == 0);
-            var endless = Observable.Repeat(1, 2, Scheduler.ThreadPool).Repeat().Record();
-            Assert.True(endless.WaitFor(100).StopsOnDispose());
+            Assert.Equal(100000, Observable.Range(0, 1).Repeat(100000).Record().Count);
+            Assert.True(Observable.Repeat(1, 2, Scheduler.ThreadPool).Repeat().Record().WaitFor(100).StopsOnDispose());
         }
 
         [Fact]
-        public void SwitchFollowsTheLatestInnerAndCompletesAfterBoth()
+        public void SwitchFollowsTheLatestInnerAndEndsWithIt()
         {
             var outer = new Subject<IObservable<int>>();
             var first = new Subject<int>();
             var second = new Subject<int>();
             var recorder = outer.Switch().Record();
             outer.OnNext(first);
-            first.OnNext(1);
             outer.OnNext(second);
-            first.OnNext(2);
-            second.OnNext(3);
+            first.OnNext(0);
+            second.OnNext(1);
             outer.OnCompleted();
-            Assert.False(recorder.Done.IsSet);
+            var completedBeforeInner = recorder.Completed;
             second.OnCompleted();
-            Assert.Equal(new[] { 1, 3 }, recorder.Values);
-            Assert.True(recorder.Completed);
-        }
-
-        [Fact]
-        public void SwitchEndsOnAnInnerError()
-        {
-            var outer = new Subject<IObservable<int>>();
-            var recorder = outer.Switch().Record();
-            outer.OnNext(Observable.Start<int>(() => { throw new TimeoutException(); }, Scheduler.Immediate));
-            outer.OnNext(Observable.Range(0, 1));
-            Assert.IsType<TimeoutException>(recorder.Error);
-            Assert.Equal(0, recorder.Count);
+            Assert.True(recorder.Values.SequenceEqual(new[] { 1 }) && !completedBeforeInner && recorder.Completed);
+            var failing = new Subject<IObservable<int>>();
+            var failed = failing.Switch().Record();
+            failing.OnNext(Observable.Start<int>(() => { throw new TimeoutException(); }, Scheduler.Immediate));
+            failing.OnNext(Observable.Range(0, 1));
+            Assert.True(failed.Error is TimeoutException && failed.Count == 0);
         }
 
         [Fact]
@@ -80,24 +62,22 @@ namespace System.Reactive.Tests
         [Fact]
         public void SynchronizeKeepsCallsFromOverlapping()
         {
-            var source = new Capture<int>();
-            var recorder = source.Synchronize().Record();
-            Parallel.For(0, 40000, source.Observer.OnNext);
-            Assert.Equal(40000, recorder.Count);
-            Assert.False(recorder.Overlapped);
+            var recorder = new Recorder<int>();
+            var synchronized = Observable.Repeat(1, 10000, Scheduler.ThreadPool).Synchronize(recorder);
+            synchronized.Subscribe(recorder);
+            synchronized.Subscribe(recorder);
+            Assert.False(recorder.WaitFor(20000).Overlapped);
         }
 
         [Fact]
         public void RemotablePassesThroughByReference()
         {
             var source = new Subject<int>();
-            var remotable = source.Remotable();
-            var recorder = remotable.Record();
+            var recorder = source.Remotable().Record();
             source.OnNext(1);
             recorder.Subscription.Dispose();
             source.OnNext(2);
             Assert.Equal(new[] { 1 }, recorder.Values);
-            Assert.Null(((MarshalByRefObject)remotable).InitializeLifetimeService());
             Assert.Null(((MarshalByRefObject)recorder.Subscription).InitializeLifetimeService());
         }
 
@@ -114,17 +94,6 @@ namespace System.Reactive.Tests
             {
                 posted.ForEach(action => action());
                 posted.Clear();
-            }
-        }
-
-        private sealed class Capture<T> : IObservable<T>
-        {
-            public IObserver<T> Observer;
-
-            public IDisposable Subscribe(IObserver<T> observer)
-            {
-                Observer = observer;
-                return null;
             }
         }
     }

@@ -1,32 +1,26 @@
-using System.Collections.Generic;
-using System.Threading;
-using Xunit;
-
 namespace System.Reactive.Tests
 {
-    /// <summary>
-    /// Records what an observable sends; Done is set by OnError or OnCompleted, Overlapped by calls that overlap.
-    /// </summary>
+    // Records what an observable sends, and whether two calls overlapped.
     public sealed class Recorder<T> : IObserver<T>
     {
         public readonly List<T> Values = new List<T>();
         public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
         public Exception Error;
         public bool Completed;
-        public bool Overlapped;
         public IDisposable Subscription;
+        public bool Overlapped;
         private int inside;
 
         public int Count
         {
-            get { lock (Values) return Values.Count; }
+            get { return Values.Count; }
         }
 
         public void OnNext(T value)
         {
             Overlapped |= Interlocked.Increment(ref inside) > 1;
             Thread.SpinWait(50);
-            lock (Values) Values.Add(value);
+            Values.Add(value);
             Interlocked.Decrement(ref inside);
         }
 
@@ -44,11 +38,11 @@ namespace System.Reactive.Tests
 
         public Recorder<T> WaitFor(int count)
         {
-            Assert.True(SpinWait.SpinUntil(() => Count >= count || Done.IsSet, 5000));
+            Assert.True(SpinWait.SpinUntil(() => Count >= count, 5000));
             return this;
         }
 
-        // Disposes the subscription and tells whether anything came after it.
+        // Disposes the subscription and tells whether it stopped what came after.
         public bool StopsOnDispose()
         {
             Subscription.Dispose();

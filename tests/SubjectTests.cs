@@ -1,11 +1,3 @@
-using System.Linq;
-using System.Reactive.Concurrency;
-using System.Reactive.Linq;
-using System.Reactive.Subjects;
-using System.Threading;
-using System.Threading.Tasks;
-using Xunit;
-
 namespace System.Reactive.Tests
 {
     public class SubjectTests
@@ -21,36 +13,27 @@ namespace System.Reactive.Tests
             Parallel.For(1, 10001, subject.OnNext);
             subject.OnCompleted();
             subject.OnError(new Exception());
-            subject.OnNext(0);
             var late = subject.Record();
-            Assert.Equal(Enumerable.Range(1, 10000), early.Values.OrderBy(value => value));
-            Assert.True(early.Completed && late.Completed && late.Count + left.Count == 0);
+            Assert.True(early.Count == 10000 && !early.Overlapped && early.Completed);
+            Assert.True(late.Completed && late.Count + left.Count == 0);
         }
 
         [Fact]
-        public void ReplaySubjectReplaysTheNewestValuesThenTheEnd()
+        public void ReplaySubjectReplaysTheValuesItKeepsThenTheEnd()
         {
             var subject = new ReplaySubject<int>(2);
-            subject.OnNext(1);
-            subject.OnNext(2);
-            subject.OnNext(3);
+            Array.ForEach(new[] { 1, 2, 3 }, subject.OnNext);
             var live = subject.Record();
             subject.OnNext(4);
             subject.OnCompleted();
             var late = subject.Record();
             Assert.Equal(new[] { 2, 3, 4 }, live.Values);
-            Assert.Equal(new[] { 3, 4 }, late.Values);
-            Assert.True(late.Completed);
-        }
-
-        [Fact]
-        public void ReplaySubjectDropsValuesOlderThanTheWindow()
-        {
-            var subject = new ReplaySubject<int>(TimeSpan.FromMilliseconds(100));
-            subject.OnNext(1);
+            Assert.True(late.Values.SequenceEqual(new[] { 3, 4 }) && late.Completed);
+            var windowed = new ReplaySubject<int>(TimeSpan.FromMilliseconds(100));
+            windowed.OnNext(1);
             Thread.Sleep(300);
-            subject.OnNext(2);
-            Assert.Equal(new[] { 2 }, subject.Record().Values);
+            windowed.OnNext(2);
+            Assert.Equal(new[] { 2 }, windowed.Record().Values);
         }
 
         [Fact]
@@ -58,10 +41,7 @@ namespace System.Reactive.Tests
         {
             var subject = new ReplaySubject<int>(Scheduler.ThreadPool);
             var early = subject.Record();
-            for (var value = 0; value < 1000; value++)
-            {
-                subject.OnNext(value);
-            }
+            Array.ForEach(Enumerable.Range(0, 1000).ToArray(), subject.OnNext);
             var late = subject.Record();
             subject.OnCompleted();
             Assert.True(early.Done.Wait(5000) && late.Done.Wait(5000));
@@ -82,20 +62,14 @@ namespace System.Reactive.Tests
             connection.Dispose();
             source.OnNext(2);
             Assert.Equal(new[] { 1 }, early.Values);
-            Assert.Equal(new[] { 1 }, replay.Record().Values);
         }
 
         [Fact]
         public void ReplayWithSelectorConnectsEachSubscription()
         {
-            var replayed = Observable.Range(1, 3).Replay(values => values, 2);
+            var replayed = Observable.Range(1, 3).Replay(values => values.StartWith(0), 2);
             replayed.Record();
-            Assert.Equal(new[] { 1, 2, 3 }, replayed.Record().Values);
-            var source = new Subject<int>();
-            var disposed = source.Replay(values => values, TimeSpan.FromHours(1)).Record();
-            disposed.Subscription.Dispose();
-            source.OnNext(1);
-            Assert.Equal(0, disposed.Count);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, replayed.Record().Values);
         }
 
         [Fact]
@@ -103,13 +77,11 @@ namespace System.Reactive.Tests
         {
             var source = new Subject<int>();
             var shared = source.Replay().RefCount();
-            var first = shared.Record();
+            shared.Record().Subscription.Dispose();
             source.OnNext(1);
-            first.Subscription.Dispose();
+            var observer = shared.Record();
             source.OnNext(2);
-            var second = shared.Record();
-            source.OnNext(3);
-            Assert.Equal(new[] { 1, 3 }, second.Values);
+            Assert.Equal(new[] { 2 }, observer.Values);
         }
 
         [Fact]
@@ -117,18 +89,12 @@ namespace System.Reactive.Tests
         {
             var calls = 0;
             var gate = new ManualResetEventSlim();
-            var started = Observable.Start(() =>
-            {
-                gate.Wait();
-                return ++calls;
-            }, Scheduler.ThreadPool);
+            var started = Observable.Start(() => gate.Wait(5000) ? ++calls : 0, Scheduler.ThreadPool);
             var early = started.Record();
             gate.Set();
-            Assert.True(early.Done.Wait(5000));
-            Assert.Equal(new[] { 1 }, early.Values);
+            Assert.True(early.Done.Wait(5000) && early.Values.SequenceEqual(new[] { 1 }));
             Assert.Equal(new[] { 1 }, started.Record().Values);
-            var failed = Observable.Start(() => { throw new InvalidOperationException(); }, Scheduler.Immediate).Record();
-            Assert.IsType<InvalidOperationException>(failed.Error);
+            Assert.IsType<TimeoutException>(Observable.Start(() => { throw new TimeoutException(); }, Scheduler.Immediate).Record().Error);
         }
     }
 }

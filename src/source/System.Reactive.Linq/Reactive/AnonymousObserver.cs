@@ -1,9 +1,6 @@
 namespace System.Reactive
 {
-    /// <summary>
-    /// An observer made from delegates. Its calls hold the gate (its own when none is given), so they
-    /// never overlap; after OnError, OnCompleted or Dispose it ignores every call.
-    /// </summary>
+    // Its calls hold the gate (its own by default); after OnError, OnCompleted or Dispose it ignores all.
     internal sealed class AnonymousObserver<T> : IObserver<T>, IDisposable
     {
         private readonly Action<T> onNext;

@@ -2,9 +2,7 @@ using System.Threading;
 
 namespace System.Reactive
 {
-    /// <summary>
-    /// Runs its action on the first Dispose only; without an action it is a flag to poll.
-    /// </summary>
+    // Runs its action on the first Dispose only; without one it is a flag.
     internal sealed class Disposable : IDisposable
     {
         public static readonly IDisposable Empty = new Disposable(null);
@@ -19,13 +17,7 @@ namespace System.Reactive
 
         public static IDisposable Combine(params IDisposable[] disposables)
         {
-            return new Disposable(() =>
-            {
-                foreach (var disposable in disposables)
-                {
-                    disposable.Dispose();
-                }
-            });
+            return new Disposable(() => Array.ForEach(disposables, disposable => disposable.Dispose()));
         }
 
         public bool IsDisposed

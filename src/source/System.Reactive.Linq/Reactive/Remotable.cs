@@ -1,35 +1,20 @@
 namespace System.Reactive
 {
-    /// <summary>
-    /// Passes subscriptions through unchanged, by reference across AppDomains, with an unending lease.
-    /// </summary>
-    internal sealed class RemotableObservable<T> : MarshalByRefObject, IObservable<T>
+    // A source or a subscription, passed by reference across AppDomains with an unending lease.
+    internal sealed class Remotable<T> : MarshalByRefObject, IObservable<T>, IDisposable
     {
         private readonly IObservable<T> source;
+        private readonly IDisposable subscription;
 
-        public RemotableObservable(IObservable<T> source)
+        public Remotable(IObservable<T> source, IDisposable subscription)
         {
             this.source = source;
+            this.subscription = subscription;
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            return new RemotableDisposable(source.Subscribe(observer));
-        }
-
-        public override object InitializeLifetimeService()
-        {
-            return null;
-        }
-    }
-
-    internal sealed class RemotableDisposable : MarshalByRefObject, IDisposable
-    {
-        private readonly IDisposable subscription;
-
-        public RemotableDisposable(IDisposable subscription)
-        {
-            this.subscription = subscription;
+            return new Remotable<T>(null, source.Subscribe(observer));
         }
 
         public void Dispose()

@@ -1,17 +1,16 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Reactive.Concurrency;
+using System.Threading;
 
 namespace System.Reactive
 {
-    /// <summary>
-    /// Passes notifications to an observer through a scheduler, one at a time and in the order posted.
-    /// </summary>
+    // Passes notifications through the scheduler one at a time, in the order posted.
     internal sealed class ScheduledObserver<T>
     {
         private readonly IObserver<T> observer;
         private readonly IScheduler scheduler;
-        private readonly Queue<Action<IObserver<T>>> queue = new Queue<Action<IObserver<T>>>();
-        private bool running;
+        private readonly ConcurrentQueue<Action<IObserver<T>>> queue = new ConcurrentQueue<Action<IObserver<T>>>();
+        private int pending;
 
         public ScheduledObserver(IObserver<T> observer, IScheduler scheduler)
         {
@@ -21,34 +20,22 @@ namespace System.Reactive
 
         public void Post(Action<IObserver<T>> notification)
         {
-            lock (queue)
+            queue.Enqueue(notification);
+            if (Interlocked.Increment(ref pending) == 1)
             {
-                queue.Enqueue(notification);
-                if (running)
-                {
-                    return;
-                }
-                running = true;
+                scheduler.Schedule(Drain);
             }
-            scheduler.Schedule(Drain);
         }
 
         private void Drain()
         {
-            while (true)
+            do
             {
                 Action<IObserver<T>> notification;
-                lock (queue)
-                {
-                    if (queue.Count == 0)
-                    {
-                        running = false;
-                        return;
-                    }
-                    notification = queue.Dequeue();
-                }
+                queue.TryDequeue(out notification);
                 notification(observer);
             }
+            while (Interlocked.Decrement(ref pending) > 0);
         }
     }
 }

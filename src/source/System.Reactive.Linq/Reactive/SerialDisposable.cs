@@ -1,18 +1,10 @@
 namespace System.Reactive
 {
-    /// <summary>
-    /// Holds one disposable at a time: a new one disposes the one before it,
-    /// and once this is disposed every new one is disposed at once.
-    /// </summary>
+    // A new disposable disposes the one before it; once this is disposed, so is every new one.
     internal sealed class SerialDisposable : IDisposable
     {
         private IDisposable current;
         private bool disposed;
-
-        public bool IsDisposed
-        {
-            get { lock (this) return disposed; }
-        }
 
         public void Set(IDisposable value)
         {

@@ -64,24 +64,17 @@ namespace System.Reactive.Subjects
 
         public void OnNext(T value)
         {
-            lock (observers)
-            {
-                if (terminal == null)
-                {
-                    values.Enqueue(new KeyValuePair<DateTimeOffset, T>(scheduler.Now, value));
-                    Send(observer => observer.OnNext(value));
-                }
-            }
+            Send(observer => observer.OnNext(value), () => values.Enqueue(new KeyValuePair<DateTimeOffset, T>(scheduler.Now, value)));
         }
 
         public void OnError(Exception error)
         {
-            Terminate(observer => observer.OnError(error));
+            Send(observer => observer.OnError(error), null);
         }
 
         public void OnCompleted()
         {
-            Terminate(observer => observer.OnCompleted());
+            Send(observer => observer.OnCompleted(), null);
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
@@ -112,25 +105,20 @@ namespace System.Reactive.Subjects
             });
         }
 
-        private void Terminate(Action<IObserver<T>> notification)
+        // record keeps a value; without one the notification is the last.
+        private void Send(Action<IObserver<T>> notification, Action record)
         {
             lock (observers)
             {
                 if (terminal == null)
                 {
-                    terminal = notification;
-                    Send(notification);
-                    observers.Clear();
+                    (record ?? (() => terminal = notification))();
+                    Trim();
+                    foreach (var observer in observers.ToArray())
+                    {
+                        observer.Post(notification);
+                    }
                 }
-            }
-        }
-
-        private void Send(Action<IObserver<T>> notification)
-        {
-            Trim();
-            foreach (var observer in observers.ToArray())
-            {
-                observer.Post(notification);
             }
         }
 

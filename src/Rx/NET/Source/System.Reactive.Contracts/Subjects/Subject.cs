@@ -2,7 +2,7 @@ namespace System.Reactive.Subjects
 {
     public sealed class Subject<T> : IObserver<T>, IObservable<T>
     {
-        // A subject that keeps no values is a replay subject with a buffer of none.
+        // A replay subject that keeps no values.
         private readonly ReplaySubject<T> subject = new ReplaySubject<T>(0);
 
         public void OnNext(T value)

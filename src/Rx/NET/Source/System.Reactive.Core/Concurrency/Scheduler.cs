@@ -5,12 +5,19 @@ namespace System.Reactive.Concurrency
 {
     public static class Scheduler
     {
-        public static readonly IScheduler Immediate = new ImmediateScheduler();
+        public static readonly IScheduler Immediate = new ClockScheduler(false);
 
-        public static readonly IScheduler ThreadPool = new ThreadPoolScheduler();
+        public static readonly IScheduler ThreadPool = new ClockScheduler(true);
 
-        private abstract class ClockScheduler : IScheduler
+        private sealed class ClockScheduler : IScheduler
         {
+            private readonly bool pooled;
+
+            public ClockScheduler(bool pooled)
+            {
+                this.pooled = pooled;
+            }
+
             public DateTimeOffset Now
             {
                 get { return DateTimeOffset.Now; }
@@ -21,24 +28,15 @@ namespace System.Reactive.Concurrency
                 return Schedule(action, TimeSpan.Zero);
             }
 
-            public abstract IDisposable Schedule(Action action, TimeSpan dueTime);
-        }
-
-        private sealed class ImmediateScheduler : ClockScheduler
-        {
-            public override IDisposable Schedule(Action action, TimeSpan dueTime)
+            // Task.Delay's timer stays rooted until it fires.
+            public IDisposable Schedule(Action action, TimeSpan dueTime)
             {
-                Thread.Sleep(dueTime);
-                action();
-                return Disposable.Empty;
-            }
-        }
-
-        private sealed class ThreadPoolScheduler : ClockScheduler
-        {
-            // Task.Delay's timer stays rooted until it fires, so nobody needs to hold it.
-            public override IDisposable Schedule(Action action, TimeSpan dueTime)
-            {
+                if (!pooled)
+                {
+                    Thread.Sleep(dueTime);
+                    action();
+                    return Disposable.Empty;
+                }
                 var cancel = new CancellationTokenSource();
                 Task.Delay(dueTime, cancel.Token).ContinueWith(
                     task => action(),

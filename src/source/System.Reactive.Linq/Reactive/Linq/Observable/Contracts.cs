@@ -37,21 +37,7 @@ namespace System.Reactive.Linq
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
             var subject = new ReplaySubject<TSource>(Scheduler.Immediate);
-            scheduler.Schedule(() =>
-            {
-                TSource result;
-                try
-                {
-                    result = function();
-                }
-                catch (Exception error)
-                {
-                    subject.OnError(error);
-                    return;
-                }
-                subject.OnNext(result);
-                subject.OnCompleted();
-            });
+            Call(function).Subscribe(subject, scheduler);
             return new AnonymousObservable<TSource>(subject.Subscribe);
         }
 
@@ -161,7 +147,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Decimal?>>() != null);
 
-            return default(IObservable<Decimal?>);
+            return Sum(source, (Decimal?)0, (sum, value) => sum + (value ?? 0));
         }
 
         public static IObservable<Decimal> Sum(
@@ -170,7 +156,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Decimal>>() != null);
 
-            return default(IObservable<Decimal>);
+            return Sum(source, 0m, (sum, value) => sum + value);
         }
 
         public static IObservable<Double?> Sum(
@@ -179,7 +165,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Double?>>() != null);
 
-            return default(IObservable<Double?>);
+            return Sum(source, (Double?)0, (sum, value) => sum + (value ?? 0));
         }
 
         public static IObservable<Double> Sum(
@@ -188,7 +174,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Double>>() != null);
 
-            return default(IObservable<Double>);
+            return Sum(source, 0d, (sum, value) => sum + value);
         }
 
         public static IObservable<Single?> Sum(
@@ -197,7 +183,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Single?>>() != null);
 
-            return default(IObservable<Single?>);
+            return Sum(source, (Single?)0, (sum, value) => sum + (value ?? 0));
         }
 
         public static IObservable<Single> Sum(
@@ -206,7 +192,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Single>>() != null);
 
-            return default(IObservable<Single>);
+            return Sum(source, 0f, (sum, value) => sum + value);
         }
 
         public static IObservable<Int32?> Sum(
@@ -215,7 +201,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Int32?>>() != null);
 
-            return default(IObservable<Int32?>);
+            return Sum(source, (Int32?)0, (sum, value) => checked(sum + (value ?? 0)));
         }
 
         public static IObservable<Int32> Sum(
@@ -224,7 +210,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Int32>>() != null);
 
-            return default(IObservable<Int32>);
+            return Sum(source, 0, (sum, value) => checked(sum + value));
         }
 
         public static IObservable<Int64?> Sum(
@@ -233,7 +219,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Int64?>>() != null);
 
-            return default(IObservable<Int64?>);
+            return Sum(source, (Int64?)0, (sum, value) => checked(sum + (value ?? 0)));
         }
 
         public static IObservable<Int64> Sum(
@@ -242,7 +228,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<Int64>>() != null);
 
-            return default(IObservable<Int64>);
+            return Sum(source, 0L, (sum, value) => checked(sum + value));
         }
 
         public static IObservable<TSource> Switch<TSource>(
@@ -253,8 +239,7 @@ namespace System.Reactive.Linq
 
             return new AnonymousObservable<TSource>(observer =>
             {
-                var gate = new object();
-                var result = new AnonymousObserver<TSource>(observer.OnNext, observer.OnError, observer.OnCompleted, gate);
+                var result = new AnonymousObserver<TSource>(observer.OnNext, observer.OnError, observer.OnCompleted);
                 var inner = new SerialDisposable();
                 AnonymousObserver<TSource> current = null;
                 var outerCompleted = false;
@@ -268,7 +253,7 @@ namespace System.Reactive.Linq
                             {
                                 result.OnCompleted();
                             }
-                        }, gate);
+                        }, result);
                         current = next;
                         inner.Set(Disposable.Combine(next, latest.Subscribe(next)));
                     },
@@ -281,7 +266,7 @@ namespace System.Reactive.Linq
                             result.OnCompleted();
                         }
                     },
-                    gate));
+                    result));
                 return Disposable.Combine(outer, inner);
             });
         }
@@ -315,7 +300,11 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferClosingSelector != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer<TSource>(source, int.MaxValue, 0, sink =>
+            {
+                sink.Open(close => Signal(bufferClosingSelector(), value => close(), sink.OnError), true);
+                return Disposable.Empty;
+            });
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -326,7 +315,7 @@ namespace System.Reactive.Linq
             Contract.Requires(count > 0);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer(source, count, count);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -337,7 +326,7 @@ namespace System.Reactive.Linq
             Contract.Requires(timeSpan >= TimeSpan.Zero);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer(source, timeSpan, timeSpan);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -350,7 +339,7 @@ namespace System.Reactive.Linq
             Contract.Requires(skip > 0);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer<TSource>(source, count, skip, sink => Disposable.Empty);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource, TBufferOpening, TBufferClosing>(
@@ -363,7 +352,10 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferClosingSelector != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer<TSource>(source, int.MaxValue, 0, sink => Signal(
+                bufferOpenings,
+                opening => sink.Open(close => Signal(bufferClosingSelector(opening), value => close(), sink.OnError), false),
+                sink.OnError));
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -376,7 +368,7 @@ namespace System.Reactive.Linq
             Contract.Requires(count > 0);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer(source, timeSpan, count, Scheduler.ThreadPool);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -389,7 +381,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer(source, timeSpan, timeSpan, scheduler);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -402,7 +394,7 @@ namespace System.Reactive.Linq
             Contract.Requires(timeShift >= TimeSpan.Zero);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer(source, timeSpan, timeShift, Scheduler.ThreadPool);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -416,7 +408,11 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            return Buffer<TSource>(source, count, 0, sink =>
+            {
+                sink.Open(close => scheduler.Schedule(close, timeSpan), true);
+                return Disposable.Empty;
+            });
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource>(
@@ -431,7 +427,23 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return default(IObservable<IList<TSource>>);
+            if (timeSpan == timeShift)
+            {
+                return Buffer(source, timeSpan, int.MaxValue, scheduler);
+            }
+            return Buffer<TSource>(source, int.MaxValue, 0, sink =>
+            {
+                Action open = null;
+                open = () =>
+                {
+                    if (sink.Open(close => scheduler.Schedule(close, timeSpan), false))
+                    {
+                        scheduler.Schedule(open, timeShift);
+                    }
+                };
+                open();
+                return Disposable.Empty;
+            });
         }
 
         public static IObservable<Int32> Range(
@@ -497,7 +509,7 @@ namespace System.Reactive.Linq
             Contract.Requires(source != null);
             Contract.Ensures(Contract.Result<IObservable<TSource>>() != null);
 
-            return new RemotableObservable<TSource>(source);
+            return new Remotable<TSource>(source, Disposable.Empty);
         }
 
         public static IObservable<TSource> Repeat<TSource>(

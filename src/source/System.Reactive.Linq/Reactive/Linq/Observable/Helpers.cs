@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
-using System.Threading;
 
 namespace System.Reactive.Linq
 {
@@ -12,7 +11,6 @@ namespace System.Reactive.Linq
             return new AnonymousObservable<TSource>(observer => source.Subscribe(observer, scheduler));
         }
 
-        // Each subscription gets a subject of its own, the selector's sequence over it, then the source.
         private static IObservable<TResult> Multicast<TSource, TResult>(
             IObservable<TSource> source,
             Func<IObservable<TSource>, IObservable<TResult>> selector,
@@ -21,44 +19,33 @@ namespace System.Reactive.Linq
             return new AnonymousObservable<TResult>(observer =>
             {
                 var subject = subjectFactory();
-                var subscription = selector(subject).Subscribe(observer);
-                return Disposable.Combine(subscription, source.Subscribe(subject));
+                return Disposable.Combine(selector(subject).Subscribe(observer), source.Subscribe(subject));
             });
         }
 
-        // Subscribes to each source once the one before it completes, in a loop rather than by recursion,
-        // so that sources completing inside their Subscribe call do not deepen the stack.
+        // Steps posted on Immediate run in turn: a source ending inside Subscribe does not recurse.
         private static IObservable<TSource> Concat<TSource>(IEnumerable<IObservable<TSource>> sources)
         {
             return new AnonymousObservable<TSource>(observer =>
             {
                 var items = sources.GetEnumerator();
                 var current = new SerialDisposable();
-                var pending = 0;
-                Action next = null;
-                next = () =>
+                var steps = new ScheduledObserver<TSource>(observer, Scheduler.Immediate);
+                Action<IObserver<TSource>> next = null;
+                next = target =>
                 {
-                    if (Interlocked.Increment(ref pending) > 1)
+                    if (!items.MoveNext())
                     {
+                        target.OnCompleted();
                         return;
                     }
-                    do
-                    {
-                        if (!items.MoveNext())
-                        {
-                            observer.OnCompleted();
-                            return;
-                        }
-                        current.Set(items.Current.Subscribe(new AnonymousObserver<TSource>(observer.OnNext, observer.OnError, next)));
-                    }
-                    while (Interlocked.Decrement(ref pending) > 0 && !current.IsDisposed);
+                    current.Set(items.Current.Subscribe(new AnonymousObserver<TSource>(target.OnNext, target.OnError, () => steps.Post(next))));
                 };
-                next();
+                steps.Post(next);
                 return current;
             });
         }
 
-        // Subscribes through schedule, and disposes through it too.
         private static IObservable<TSource> SubscribeOn<TSource>(IObservable<TSource> source, Func<Action, IDisposable> schedule)
         {
             return new AnonymousObservable<TSource>(observer =>
@@ -71,6 +58,59 @@ namespace System.Reactive.Linq
                     schedule(subscription.Dispose);
                 });
             });
+        }
+
+        private static IObservable<TSum> Sum<TSource, TSum>(IObservable<TSource> source, TSum zero, Func<TSum, TSource, TSum> add)
+        {
+            return new AnonymousObservable<TSum>(observer =>
+            {
+                var sum = zero;
+                AnonymousObserver<TSource> totalling = null;
+                totalling = new AnonymousObserver<TSource>(
+                    value =>
+                    {
+                        try
+                        {
+                            sum = add(sum, value);
+                        }
+                        catch (OverflowException error)
+                        {
+                            totalling.OnError(error);
+                        }
+                    },
+                    observer.OnError,
+                    () =>
+                    {
+                        observer.OnNext(sum);
+                        observer.OnCompleted();
+                    });
+                return source.Subscribe(totalling);
+            });
+        }
+
+        // start opens the first buffers and returns what else it subscribed.
+        private static IObservable<IList<TSource>> Buffer<TSource>(
+            IObservable<TSource> source,
+            int count,
+            int skip,
+            Func<BufferSink<TSource>, IDisposable> start)
+        {
+            return new AnonymousObservable<IList<TSource>>(observer =>
+            {
+                var sink = new BufferSink<TSource>(observer, count, skip);
+                return Disposable.Combine(start(sink), source.Subscribe(sink), sink);
+            });
+        }
+
+        private static IDisposable Signal<TSignal>(IObservable<TSignal> signal, Action<TSignal> onValue, Action<Exception> onError)
+        {
+            return signal.Subscribe(new AnonymousObserver<TSignal>(onValue, onError, () => { }));
+        }
+
+        // Enumerating it calls the function, so that what it throws goes to OnError.
+        private static IEnumerable<TResult> Call<TResult>(Func<TResult> function)
+        {
+            yield return function();
         }
 
         private static IEnumerable<TSource> Forever<TSource>(TSource value)
