@@ -300,7 +300,7 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferClosingSelector != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return Buffer<TSource>(source, int.MaxValue, 0, sink =>
+            return Buffer(source, int.MaxValue, 0, sink =>
             {
                 sink.Open(close => Signal(bufferClosingSelector(), value => close(), sink.OnError), true);
                 return Disposable.Empty;
@@ -339,7 +339,7 @@ namespace System.Reactive.Linq
             Contract.Requires(skip > 0);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return Buffer<TSource>(source, count, skip, sink => Disposable.Empty);
+            return Buffer(source, count, skip, sink => Disposable.Empty);
         }
 
         public static IObservable<IList<TSource>> Buffer<TSource, TBufferOpening, TBufferClosing>(
@@ -352,7 +352,7 @@ namespace System.Reactive.Linq
             Contract.Requires(bufferClosingSelector != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return Buffer<TSource>(source, int.MaxValue, 0, sink => Signal(
+            return Buffer(source, int.MaxValue, 0, sink => Signal(
                 bufferOpenings,
                 opening => sink.Open(close => Signal(bufferClosingSelector(opening), value => close(), sink.OnError), false),
                 sink.OnError));
@@ -408,7 +408,7 @@ namespace System.Reactive.Linq
             Contract.Requires(scheduler != null);
             Contract.Ensures(Contract.Result<IObservable<IList<TSource>>>() != null);
 
-            return Buffer<TSource>(source, count, 0, sink =>
+            return Buffer(source, count, 0, sink =>
             {
                 sink.Open(close => scheduler.Schedule(close, timeSpan), true);
                 return Disposable.Empty;
@@ -431,7 +431,7 @@ namespace System.Reactive.Linq
             {
                 return Buffer(source, timeSpan, int.MaxValue, scheduler);
             }
-            return Buffer<TSource>(source, int.MaxValue, 0, sink =>
+            return Buffer(source, int.MaxValue, 0, sink =>
             {
                 Action open = null;
                 open = () =>
